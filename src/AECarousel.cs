@@ -577,6 +577,34 @@ namespace AECarouselWebpart
             // ending in "/disabled".
             if (isDisabled) return;
 
+            // AElike=<item ID> adds a like to that picture in the column that Options names as likeit=<column>.
+            int likeID;
+            string likeItColumn = null;
+            if (_Options != null)
+                foreach (string option in _Options.Split(';'))
+                    if (option.StartsWith("likeit=")) likeItColumn = option.Substring("likeit=".Length);
+            if (likeItColumn != null && int.TryParse(Page.Request.QueryString["AElike"], out likeID))
+            {
+                LikeUpdate likeUpdate = new LikeUpdate();
+                likeUpdate.ListContext = new ListContext();
+                likeUpdate.ListContext.listName = ListName;
+                likeUpdate.LikeContext = new LikeContext();
+                likeUpdate.LikeContext.likeItColumn = likeItColumn;
+                likeUpdate.LikeContext.trace = _Options.Contains("debug=1");
+                likeUpdate.LikeContext.Owner = this;
+                likeUpdate.itemID = likeID;
+                likeUpdate.siteUrl = SPContext.Current.Site.Url;
+                likeUpdate.webId = SPContext.Current.Web.ID;
+                try
+                {
+                    SPSecurity.RunWithElevatedPrivileges(likeUpdate.IncrementLikes);
+                }
+                catch (Exception exp)
+                {
+                    errorLog += "Like:" + exp.Message;
+                }
+            }
+
             // This is a plain substring test on the Options text. Any value containing "jquery=1"
             // turns on the script include, including one where it is part of a longer token.
             if (_Options != null && _Options.Contains("jquery=1"))
@@ -635,6 +663,12 @@ namespace AECarouselWebpart
                     errorLog += "Web Part Manager:" + exp.Message;
                 }
             }
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            if (errorLog != "") writer.Write(errorLog);
+            if (_Options != null && _Options.Contains("debug=1")) writer.Write("<ul>" + debugLog + "</ul>");
         }
     }
 }

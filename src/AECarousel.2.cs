@@ -85,9 +85,12 @@ namespace AECarouselWebpart
             public string siteUrl;
             public System.Guid webId;
 
+            static readonly object likeLock = new object();
+
             public void IncrementLikes()
             {
                 // Only the SPSite is disposed by this using block; the SPWeb from OpenWeb is not.
+                lock (likeLock)
                 using (SPSite site = new SPSite(siteUrl))
                 {
                     SPWeb web = site.OpenWeb(webId);
@@ -109,8 +112,8 @@ namespace AECarouselWebpart
                         // OverflowException above int.MaxValue, so the count is not written.
                         likes = int.Parse(value);
                     }
-                    // Read, increment and write are not atomic; two concurrent likes can both read
-                    // 4 and both store 5.
+                    // likeLock keeps read, increment and write together, so two likes at once on
+                    // this server both count.
                     likes++;
                     item[LikeContext.likeItColumn] = likes;
                     // SystemUpdate(false) saves without changing Modified, Editor or the version
